@@ -128,12 +128,12 @@ namespace Timeslip
 			batch.Draw(tex, pos, srcrect, color);
 		}
 
-		public void Draw(SpriteBatch batch, Vector2 pos, Color color, float angle, Vector2 origin, float scale, SpriteEffects effect, float depth)
+		public void Draw(SpriteBatch batch, Vector2 pos, Color color, float angle, Vector2 origin, float scale = 1, SpriteEffects effect = SpriteEffects.None, float depth = 0)
 		{
 			batch.Draw(tex, pos, srcrect, color, angle, origin, scale, effect, depth);
 		}
 
-		public void Draw(SpriteBatch batch, Vector2 pos, Color color, float angle, Vector2 origin, Vector2 scale, SpriteEffects effect, float depth)
+		public void Draw(SpriteBatch batch, Vector2 pos, Color color, float angle, Vector2 origin, Vector2 scale, SpriteEffects effect = SpriteEffects.None, float depth = 0)
 		{
 			batch.Draw(tex, pos, srcrect, color, angle, origin, scale, effect, depth);
 		}
