@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace Timeslip.Tests
+{
+    /// <summary>
+    /// One game for all tests, started as Program starts it, on a thread of its own: its graphics
+    /// context belongs to that thread, so every call into the game goes through Run. Keys are
+    /// pressed by changing the key list that MonoGame's keyboard reads.
+    /// </summary>
+    public sealed class GameFixture : IDisposable
+    {
+        internal TimeslipGame Game;
+        internal readonly string SaveFolder = Path.Combine(Path.GetTempPath(), "timeslip-tests-" + Guid.NewGuid().ToString("N"));
+        readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
+        readonly Thread thread;
+        List<Keys> keys;
+
+        public GameFixture()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", SaveFolder);
+            thread = new Thread(() =>
+            {
+                foreach (Action action in work.GetConsumingEnumerable()) action();
+            });
+            thread.Start();
+            Run(() =>
+            {
+                Game = new TimeslipGame();
+                Game.IsFixedTimeStep = false;
+                Game.RunOneFrame();
+                keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            });
+        }
+
+        public void Run(Action action)
+        {
+            ExceptionDispatchInfo error = null;
+            using (ManualResetEventSlim done = new ManualResetEventSlim())
+            {
+                work.Add(() =>
+                {
+                    try { action(); }
+                    catch (Exception e) { error = ExceptionDispatchInfo.Capture(e); }
+                    done.Set();
+                });
+                done.Wait();
+            }
+            error?.Throw();
+        }
+
+        public void Press(params Keys[] pressed)
+        {
+            Run(() => keys.AddRange(pressed));
+        }
+
+        public void Release(params Keys[] released)
+        {
+            Run(() => keys.RemoveAll(k => Array.IndexOf(released, k) != -1));
+        }
+
+        public void ReleaseAll()
+        {
+            Run(() => keys.Clear());
+        }
+
+        /// <summary>
+        /// Runs ticks of the game; draw false skips drawing, for long stretches of play.
+        /// </summary>
+        public void Frames(int count, bool draw = true)
+        {
+            Run(() =>
+            {
+                for (int i = 0; i < count; i++)
+                {
+                    if (!draw) Game.SuppressDraw();
+                    Game.RunOneFrame();
+                }
+            });
+        }
+
+        public void Tap(Keys key, int framesafter = 1)
+        {
+            Press(key);
+            Frames(1);
+            Release(key);
+            Frames(framesafter);
+        }
+
+        public void Dispose()
+        {
+            Run(() => Game.Dispose());
+            work.CompleteAdding();
+            thread.Join();
+            if (Directory.Exists(SaveFolder)) Directory.Delete(SaveFolder, true);
+        }
+
+        internal static T Get<T>(object owner, string field)
+        {
+            return (T)owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).GetValue(owner);
+        }
+
+        internal static void Set(object owner, string field, object value)
+        {
+            owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(owner, value);
+        }
+
+        internal TitleScreen Title { get { return Get<TitleScreen>(Game, "titlescreen"); } }
+        internal Level Level { get { return Get<Level>(Game, "level"); } }
+    }
+
+    [CollectionDefinition("Game")]
+    public class GameCollection : ICollectionFixture<GameFixture>
+    {
+    }
+}
