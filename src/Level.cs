@@ -135,6 +135,9 @@ namespace Timeslip
             info.targetcoins = info.coins.Count;
             if (info.targetcoins > 0) Message.NumCoins(info.targetcoins);
             else Message.Clear();
+
+            // the first tick, so that every run has been recorded for the tick that is drawn
+            info.Update();
         }
 
         public UpdateAction Update()
@@ -193,11 +196,10 @@ namespace Timeslip
             // dying relay and the credits move.
             if (Global.EndGame())
             {
-                if (endcount == 0)
+                if (Global.gametime < Global.plasmadeathtime)
                 {
+                    Global.gametime++;
                     info.Update();
-                    if (Global.gametime < Global.plasmadeathtime) Global.gametime++;
-                    else endcount = 1;
                 }
                 else
                 {
@@ -212,16 +214,17 @@ namespace Timeslip
                 return UpdateAction.None;
             }
 
+            if (++Global.gametime == Global.MAX_GAMETIME) TimeSlip();
             info.Update();
             if (plasma != null && plasma.Dead)
             {
                 Global.plasmadeathtime = Global.gametime;
                 info.player.EndSequence = true;
                 TimeSlip();
+                info.Update();
                 return UpdateAction.None;
             }
             CheckHints();
-            if (++Global.gametime == Global.MAX_GAMETIME) TimeSlip();
             return UpdateAction.None;
         }
 

@@ -104,15 +104,42 @@ namespace Timeslip.Tests
 
         internal static T Get<T>(object owner, string field)
         {
-            return (T)owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).GetValue(owner);
+            Type type = owner as Type ?? owner.GetType();
+            return (T)type.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static).GetValue(owner);
         }
 
         internal static void Set(object owner, string field, object value)
         {
-            owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(owner, value);
+            Type type = owner as Type ?? owner.GetType();
+            type.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static).SetValue(owner, value);
         }
 
         internal TitleScreen Title { get { return Get<TitleScreen>(Game, "titlescreen"); } }
+        internal ISubMenu SubMenu { get { return Get<ISubMenu>(Title, "submenu"); } }
+
+        /// <summary>
+        /// Back to a fresh title screen with no keys held.
+        /// </summary>
+        internal void NewTitle(Level.UpdateAction action = Level.UpdateAction.None)
+        {
+            ReleaseAll();
+            Run(() =>
+            {
+                Set(Game, "level", null);
+                Set(Game, "titlescreen", new TitleScreen(action));
+            });
+            Frames(1);
+        }
+
+        /// <summary>
+        /// Chooses a main menu item from a fresh title screen, as a player would.
+        /// </summary>
+        public void ChooseMenu(int item)
+        {
+            NewTitle();
+            for (int i = 0; i < item; i++) Tap(Keys.Down);
+            Tap(Keys.Enter, 5);
+        }
         internal Level Level { get { return Get<Level>(Game, "level"); } }
     }
 

@@ -1,0 +1,99 @@
+using System;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace Timeslip.Tests
+{
+    [Collection("Game")]
+    public class MapTests
+    {
+        readonly GameFixture game;
+
+        public MapTests(GameFixture game)
+        {
+            this.game = game;
+            game.Run(() =>
+            {
+                Array.Clear(SaveGame.Complete);
+                Array.Clear(SaveGame.Secrets);
+            });
+        }
+
+        void SelectMarker(int level)
+        {
+            Array markers = GameFixture.Get<Array>(typeof(PlayGame), "markers");
+            GameFixture.Set(typeof(PlayGame), "markerselect", markers.GetValue(level - 1));
+        }
+
+        int Selected { get { return GameFixture.Get<int>(GameFixture.Get<object>(typeof(PlayGame), "markerselect"), "level"); } }
+
+        [Fact]
+        public void TrialMarkersDoNotStartAndMarkerOneStartsLevelOne()
+        {
+            SaveGame.Complete[1] = true;
+            SelectMarker(1);
+            game.ChooseMenu(0);
+            Assert.IsType<PlayGame>(game.SubMenu);
+            game.Tap(Keys.Right);
+            game.Tap(Keys.Right);
+            Assert.Equal(3, Selected);
+            game.Tap(Keys.Enter);
+            Assert.Null(game.Level);
+
+            game.Tap(Keys.Left);
+            game.Tap(Keys.Left);
+            Assert.Equal(1, Selected);
+            game.Tap(Keys.Enter);
+            Assert.NotNull(game.Level);
+            Assert.Equal(1, GameFixture.Get<int>(game.Level, "level"));
+        }
+
+        [Fact]
+        public void LockedMarkersDoNotStart()
+        {
+            game.Run(() => Microsoft.Xna.Framework.GamerServices.Guide.SimulateTrialMode = false);
+            try
+            {
+                SelectMarker(4);
+                game.ChooseMenu(0);
+                game.Tap(Keys.Enter);
+                Assert.Null(game.Level);
+            }
+            finally
+            {
+                game.Run(() => Microsoft.Xna.Framework.GamerServices.Guide.SimulateTrialMode = true);
+            }
+        }
+
+        [Fact]
+        public void SecretMarkersStayHiddenUntilFound()
+        {
+            SelectMarker(7);
+            game.ChooseMenu(0);
+            game.Tap(Keys.Down);
+            Assert.Equal(7, Selected);
+
+            SaveGame.Secrets[0] = true;
+            game.Tap(Keys.Down);
+            Assert.Equal(10, Selected);
+        }
+
+        [Fact]
+        public void AfterALevelTheMapReturnsOnTheNextOrSecretMarker()
+        {
+            SelectMarker(1);
+            game.NewTitle(Level.UpdateAction.Won);
+            Assert.IsType<PlayGame>(game.SubMenu);
+            Assert.Equal(2, Selected);
+
+            SaveGame.Secrets[0] = true;
+            SelectMarker(7);
+            game.NewTitle(Level.UpdateAction.WonSecret);
+            Assert.Equal(10, Selected);
+
+            SelectMarker(7);
+            game.NewTitle(Level.UpdateAction.Exit);
+            Assert.Equal(7, Selected);
+        }
+    }
+}
