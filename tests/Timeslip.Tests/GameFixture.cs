@@ -5,6 +5,7 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -141,6 +142,43 @@ namespace Timeslip.Tests
             Tap(Keys.Enter, 5);
         }
         internal Level Level { get { return Get<Level>(Game, "level"); } }
+        internal LevelInfo Info { get { return Get<LevelInfo>(Level, "info"); } }
+        internal Player Player { get { return Info.player; } }
+
+        /// <summary>
+        /// Starts a level as the game does when the map hands it one. Levels above 2 are not in
+        /// the trial: a test that plays them switches the marketplace stand-in itself.
+        /// </summary>
+        internal void StartLevel(int level)
+        {
+            ReleaseAll();
+            Run(() =>
+            {
+                Guide.SimulateTrialMode = level <= 2;
+                Global.invulnerable = false;
+                Set(Game, "titlescreen", null);
+                Set(Game, "level", new Level(level));
+            });
+            Frames(1);
+        }
+
+        /// <summary>
+        /// Moves an object to a position in pixels.
+        /// </summary>
+        internal void Place(GameObject obj, int x, int y)
+        {
+            Run(() => Set(obj, "pos", new Vector(x << Global.pixel, y << Global.pixel)));
+        }
+
+        internal T Find<T>() where T : GameObject
+        {
+            return (T)Info.objects.Find(o => o is T);
+        }
+
+        internal static bool Enabled(GameObject obj)
+        {
+            return ((int)Get<object>(obj, "flags") & 2) == 0;
+        }
     }
 
     [CollectionDefinition("Game")]
