@@ -68,6 +68,10 @@ namespace Timeslip
             plasma = null;
             List<Vector> cradles = new List<Vector>();
 
+            // first, so that each tick records the player before anything looks for it
+            info.player = new Player(level);
+            info.objects.Add(info.player);
+
             for (int y = 0; y < info.map.Height; y++)
             {
                 for (int x = 0; x < info.map.Width; x++)
@@ -125,8 +129,6 @@ namespace Timeslip
             for (int i = 0; i < cradles.Count; i++)
                 info.objects.Add(new Cradle(cradles[i], i, plasma));
 
-            info.player = new Player(level);
-            info.objects.Add(info.player);
             info.objects.AddRange(Dust.Init());
             info.objects.AddRange(Star.Init());
             info.objects.AddRange(Blood.Init());

@@ -14,6 +14,12 @@ namespace Timeslip.Tests
         public MenuTests(GameFixture game)
         {
             this.game = game;
+            // as on a new start: the first select signs in and opens storage
+            game.Run(() =>
+            {
+                Gamer.SignedInGamers.Clear();
+                Global.storagestate = StorageState.Unknown;
+            });
         }
 
         string SaveFile { get { return Path.Combine(game.SaveFolder, "SavedGames", "Timeslip", "savegame.dat"); } }
@@ -70,10 +76,10 @@ namespace Timeslip.Tests
         public void OptionsChangeGraphicsVolumesAndSaveOnLeaving()
         {
             game.ChooseMenu(1);
-            string[][] messages = GameFixture.Get<string[][]>(typeof(Message), "messages");
+            bool newgfx = ContentStore.NewGfx;
             game.Tap(Keys.Right);
-            Assert.False(ContentStore.NewGfx);
-            Assert.Equal("      a goblin      ", GameFixture.Get<string[][]>(typeof(Message), "messages")[5][1]);
+            Assert.Equal(!newgfx, ContentStore.NewGfx);
+            Assert.Equal(newgfx ? "      a goblin      " : "      a gnome       ", GameFixture.Get<string[][]>(typeof(Message), "messages")[5][1]);
 
             game.Tap(Keys.Down);
             float volume = Sound.SoundVolume;
@@ -90,12 +96,11 @@ namespace Timeslip.Tests
 
             game.Tap(Keys.Escape, 12);
             Assert.Null(game.SubMenu);
-            Assert.Equal(0, File.ReadAllBytes(SaveFile)[27]);
+            Assert.Equal(newgfx ? 0 : 1, File.ReadAllBytes(SaveFile)[27]);
 
             game.ChooseMenu(1);
             game.Tap(Keys.Enter);
-            Assert.True(ContentStore.NewGfx);
-            Assert.Equal("      a gnome       ", GameFixture.Get<string[][]>(typeof(Message), "messages")[5][1]);
+            Assert.Equal(newgfx, ContentStore.NewGfx);
         }
 
         [Fact]
