@@ -56,6 +56,7 @@ namespace Timeslip
             Ball.targetshit = 0;
             swirl = null;
             hinted = false;
+            doorhinted = false;
             slips = 0;
             endcount = 0;
 
