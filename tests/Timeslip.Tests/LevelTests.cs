@@ -73,6 +73,31 @@ namespace Timeslip.Tests
         }
 
         [Fact]
+        public void ASecretExitFindsItsSecretAndTheMapMovesToTheSecretLevel()
+        {
+            // level 7: secret exit 0 at (46,2), on the floor of row 3
+            game.Run(() =>
+            {
+                Array.Clear(SaveGame.Secrets);
+                GameFixture.Set(typeof(PlayGame), "markerselect", GameFixture.Get<Array>(typeof(PlayGame), "markers").GetValue(6));
+                Microsoft.Xna.Framework.GamerServices.Guide.SimulateTrialMode = false;
+            });
+            try
+            {
+                game.StartLevel(7);
+                game.Run(() => game.Info.coins.ForEach(c => c.Collected = true));
+                game.Place(game.Player, 46 * 40, 3 * 40 - 36);
+                game.Frames(Global.MAX_WON_LEVEL + 2);
+                Assert.True(SaveGame.Secrets[0]);
+                Assert.Equal(10, GameFixture.Get<int>(GameFixture.Get<object>(typeof(PlayGame), "markerselect"), "level"));
+            }
+            finally
+            {
+                game.Run(() => Microsoft.Xna.Framework.GamerServices.Guide.SimulateTrialMode = true);
+            }
+        }
+
+        [Fact]
         public void AtTheLoopsEndTimeSlipsAndTheEarlierRunReplaysAsAnEcho()
         {
             game.Press(Keys.Right);

@@ -93,6 +93,11 @@ namespace Timeslip.Tests
             game.Frames(10);
             game.ReleaseAll();
             Assert.Equal(volume - 0.1f, Sound.MusicVolume, 3);
+            game.Tap(Keys.Down);
+            game.Tap(Keys.Enter);
+            Assert.True(Global.graphics.IsFullScreen);
+            game.Tap(Keys.Enter);
+            Assert.False(Global.graphics.IsFullScreen);
 
             game.Tap(Keys.Escape, 12);
             Assert.Null(game.SubMenu);

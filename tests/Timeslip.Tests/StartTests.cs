@@ -1,3 +1,4 @@
+using Microsoft.Xna.Framework.Media;
 using Xunit;
 
 namespace Timeslip.Tests
@@ -20,6 +21,8 @@ namespace Timeslip.Tests
             Assert.Null(game.Level);
             Assert.Equal(1280, Global.graphics.GraphicsDevice.Viewport.Width);
             Assert.Equal(720, Global.graphics.GraphicsDevice.Viewport.Height);
+            Assert.Equal(MediaState.Playing, MediaPlayer.State);
+            Assert.Same(ContentStore.music, MediaPlayer.Queue.ActiveSong);
         }
     }
 }
