@@ -142,6 +142,9 @@ namespace Timeslip.Tests
             Tap(Keys.Enter, 5);
         }
         internal Level Level { get { return Get<Level>(Game, "level"); } }
+        internal static int MessageShown { get { return Get<int>(typeof(Message), "message"); } }
+        internal static int SelectedMarker { get { return Get<int>(Get<object>(typeof(PlayGame), "markerselect"), "level"); } }
+
         internal LevelInfo Info { get { return Get<LevelInfo>(Level, "info"); } }
         internal Player Player { get { return Info.player; } }
 

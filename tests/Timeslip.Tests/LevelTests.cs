@@ -20,22 +20,20 @@ namespace Timeslip.Tests
             game.StartLevel(1);
         }
 
-        int MessageShown { get { return GameFixture.Get<int>(typeof(Message), "message"); } }
-
         [Fact]
         public void WalkingJumpingCoinsAndLandingDust()
         {
             game.Frames(10);
             Vector start = game.Player.Pos;
             Assert.Equal(58 * 40 - 36, start.MainY);
-            Assert.Equal(0, MessageShown);
+            Assert.Equal(0, GameFixture.MessageShown);
 
             game.Press(Keys.Right);
             game.Frames(45);
             game.ReleaseAll();
             Assert.True(game.Player.Pos.MainX > start.MainX + 100);
             Assert.True(game.Info.coins.Exists(c => c.Collected));
-            Assert.Equal(17, MessageShown);
+            Assert.Equal(17, GameFixture.MessageShown);
 
             game.Frames(30);
             game.Tap(Keys.Z, 5);
@@ -58,7 +56,7 @@ namespace Timeslip.Tests
             });
             game.Place(game.Player, 38 * 40, 58 * 40 - 36);
             game.Frames(2);
-            Assert.Equal(1, MessageShown);
+            Assert.Equal(1, GameFixture.MessageShown);
             Assert.Equal(0, Global.wonlevel);
 
             game.Run(() => game.Info.coins.ForEach(c => c.Collected = true));
@@ -67,7 +65,7 @@ namespace Timeslip.Tests
             game.Frames(Global.MAX_WON_LEVEL);
             Assert.Null(game.Level);
             Assert.IsType<PlayGame>(game.SubMenu);
-            Assert.Equal(2, GameFixture.Get<int>(GameFixture.Get<object>(typeof(PlayGame), "markerselect"), "level"));
+            Assert.Equal(2, GameFixture.SelectedMarker);
             Assert.True(SaveGame.Complete[1]);
             Assert.Equal(1, File.ReadAllBytes(Path.Combine(game.SaveFolder, "SavedGames", "Timeslip", "savegame.dat"))[1]);
         }
@@ -89,7 +87,7 @@ namespace Timeslip.Tests
                 game.Place(game.Player, 46 * 40, 3 * 40 - 36);
                 game.Frames(Global.MAX_WON_LEVEL + 2);
                 Assert.True(SaveGame.Secrets[0]);
-                Assert.Equal(10, GameFixture.Get<int>(GameFixture.Get<object>(typeof(PlayGame), "markerselect"), "level"));
+                Assert.Equal(10, GameFixture.SelectedMarker);
             }
             finally
             {
@@ -111,7 +109,7 @@ namespace Timeslip.Tests
             game.Frames(1);
             Assert.Equal(0, Global.gametime);
             Assert.NotNull(GameFixture.Get<object>(game.Level, "swirl"));
-            Assert.Equal(18, MessageShown);
+            Assert.Equal(18, GameFixture.MessageShown);
             Assert.True(game.Info.coins.Exists(c => c.Collected));
 
             game.Frames(40);
@@ -129,7 +127,7 @@ namespace Timeslip.Tests
             game.Frames(Global.MAX_GAMETIME - 1, false);
             Assert.Equal(0, Global.gametime);
             Assert.Equal(Global.MAX_PARADOX, Global.paradox);
-            Assert.Equal(2, MessageShown);
+            Assert.Equal(2, GameFixture.MessageShown);
             Player before = game.Player;
             game.Frames(Global.MAX_PARADOX - 1);
             Assert.Same(before, game.Player);
@@ -156,7 +154,7 @@ namespace Timeslip.Tests
             game.Frames(3);
             Assert.True(game.Info.doors.TrueForAll(d => d.Active));
             Assert.Equal(' ', game.Info.map[28, 57]);
-            Assert.Equal(19, MessageShown);
+            Assert.Equal(19, GameFixture.MessageShown);
             game.Frames(100);
             Assert.Equal('0', game.Info.map[28, 57]);
             Assert.Equal(0, Global.paradox);

@@ -25,8 +25,6 @@ namespace Timeslip.Tests
             GameFixture.Set(typeof(PlayGame), "markerselect", markers.GetValue(level - 1));
         }
 
-        int Selected { get { return GameFixture.Get<int>(GameFixture.Get<object>(typeof(PlayGame), "markerselect"), "level"); } }
-
         [Fact]
         public void TrialMarkersDoNotStartAndMarkerOneStartsLevelOne()
         {
@@ -36,13 +34,13 @@ namespace Timeslip.Tests
             Assert.IsType<PlayGame>(game.SubMenu);
             game.Tap(Keys.Right);
             game.Tap(Keys.Right);
-            Assert.Equal(3, Selected);
+            Assert.Equal(3, GameFixture.SelectedMarker);
             game.Tap(Keys.Enter);
             Assert.Null(game.Level);
 
             game.Tap(Keys.Left);
             game.Tap(Keys.Left);
-            Assert.Equal(1, Selected);
+            Assert.Equal(1, GameFixture.SelectedMarker);
             game.Tap(Keys.Enter);
             Assert.NotNull(game.Level);
             Assert.Equal(1, GameFixture.Get<int>(game.Level, "level"));
@@ -71,11 +69,11 @@ namespace Timeslip.Tests
             SelectMarker(7);
             game.ChooseMenu(0);
             game.Tap(Keys.Down);
-            Assert.Equal(7, Selected);
+            Assert.Equal(7, GameFixture.SelectedMarker);
 
             SaveGame.Secrets[0] = true;
             game.Tap(Keys.Down);
-            Assert.Equal(10, Selected);
+            Assert.Equal(10, GameFixture.SelectedMarker);
         }
 
         [Fact]
@@ -84,16 +82,16 @@ namespace Timeslip.Tests
             SelectMarker(1);
             game.NewTitle(Level.UpdateAction.Won);
             Assert.IsType<PlayGame>(game.SubMenu);
-            Assert.Equal(2, Selected);
+            Assert.Equal(2, GameFixture.SelectedMarker);
 
             SaveGame.Secrets[0] = true;
             SelectMarker(7);
             game.NewTitle(Level.UpdateAction.WonSecret);
-            Assert.Equal(10, Selected);
+            Assert.Equal(10, GameFixture.SelectedMarker);
 
             SelectMarker(7);
             game.NewTitle(Level.UpdateAction.Exit);
-            Assert.Equal(7, Selected);
+            Assert.Equal(7, GameFixture.SelectedMarker);
         }
     }
 }

@@ -21,8 +21,6 @@ namespace Timeslip.Tests
             game.Run(() => Guide.SimulateTrialMode = true);
         }
 
-        int MessageShown { get { return GameFixture.Get<int>(typeof(Message), "message"); } }
-
         [Fact]
         public void MenuButtonsCountOncePerPressWhileGameButtonsCountWhileHeld()
         {
@@ -106,7 +104,7 @@ namespace Timeslip.Tests
                 game.Place(game.Player, enemy.Pos.MainX, enemy.Pos.MainY);
                 game.Frames(1);
                 Assert.True(Global.paradox > 0, kinds[i].Name);
-                Assert.Equal(messages[i], MessageShown);
+                Assert.Equal(messages[i], GameFixture.MessageShown);
             }
         }
 

@@ -24,8 +24,6 @@ namespace Timeslip.Tests
             });
         }
 
-        int MessageShown { get { return GameFixture.Get<int>(typeof(Message), "message"); } }
-
         void ReadyToFire()
         {
             game.Run(() => GameFixture.Set(game.Player, "firedelay", 0));
@@ -64,7 +62,7 @@ namespace Timeslip.Tests
             Assert.Equal(0, Global.paradox);
             game.Frames(20);
             Assert.True(Global.paradox > 0);
-            Assert.Equal(3, MessageShown);
+            Assert.Equal(3, GameFixture.MessageShown);
         }
 
         [Fact]
@@ -101,7 +99,7 @@ namespace Timeslip.Tests
             game.StartLevel(23);
             Plasma plasma = game.Find<Plasma>();
             Assert.Equal(4, game.Info.objects.FindAll(o => o is Cradle).Count);
-            Assert.Equal(21, MessageShown);
+            Assert.Equal(21, GameFixture.MessageShown);
             game.Run(() => { for (int i = 0; i < 20; i++) plasma.BeenShot(true); });
             int hp = GameFixture.Get<int>(plasma, "hp");
             game.Run(() => Global.invulnerable = true);
