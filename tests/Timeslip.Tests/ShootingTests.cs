@@ -112,17 +112,22 @@ namespace Timeslip.Tests
         }
 
         [Fact]
-        public void DestroyingTheRelayPlaysTheEndSequenceThroughTheCredits()
+        public void TwoRunsOnTheStepsDestroyTheRelayAndTheEndSequencePlaysThroughTheCredits()
         {
-            // level 23: the relay covers columns 32 to 34, rows 31 to 35; a platform stands on row 36
+            // level 23: the relay covers column 32, rows 31 to 34; the updraft in columns 0 and 1
+            // leads to steps on rows 32 (columns 2 to 6) and 33 (columns 7 to 11)
             game.StartLevel(23);
             Plasma plasma = game.Find<Plasma>();
-            game.Run(() => Global.invulnerable = true);
-            game.Place(game.Player, 12 * 40, 36 * 40 - 36);
+            game.Place(game.Player, 5 * 40, 32 * 40 - 36);
             ReadyToFire();
             game.Press(Keys.X);
-            for (int i = 0; i < 100 && !Global.EndGame(); i++) game.Frames(50, false);
+            game.Frames(Global.MAX_GAMETIME - Global.gametime, false);
+            Assert.Equal(0, Global.gametime);
+            // the next run steps down before the echo of the first climbs back to its place
+            game.Place(game.Player, 10 * 40, 33 * 40 - 36);
+            for (int i = 0; i < 40 && !Global.EndGame(); i++) game.Frames(40, false);
             game.ReleaseAll();
+            Assert.Equal(0, Global.paradox);
             Assert.True(Global.EndGame());
             Assert.True(game.Player.EndSequence);
             int death = Global.plasmadeathtime;
