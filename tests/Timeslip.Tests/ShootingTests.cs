@@ -114,7 +114,7 @@ namespace Timeslip.Tests
         [Fact]
         public void TwoRunsOnTheStepsDestroyTheRelayAndTheEndSequencePlaysThroughTheCredits()
         {
-            // level 23: the relay covers column 32, rows 31 to 34; the updraft in columns 0 and 1
+            // level 23: the 64x160 relay stands at column 32, rows 31 to 34; the updraft in columns 0 and 1
             // leads to steps on rows 32 (columns 2 to 6) and 33 (columns 7 to 11)
             game.StartLevel(23);
             Plasma plasma = game.Find<Plasma>();
