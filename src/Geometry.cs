@@ -84,6 +84,8 @@ namespace Timeslip
                 pass.Apply();
                 device.DrawUserPrimitives<VertexPositionTexture>(PrimitiveType.TriangleStrip, pts, 0, 2);
             }
+            // The effect is shared, so the colour draws after this one must not keep the lowered alpha.
+            Geometry.effect.Alpha = 1;
         }
     }
 }

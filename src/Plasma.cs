@@ -198,7 +198,7 @@ namespace Timeslip
                 }
             }
 
-            if (++frame == 47) frame = 0;
+            if (++frame == 48) frame = 0;
             tex = ContentStore.gfx.plasma[frame / 8];
 
             base.Update(info);

@@ -1,4 +1,6 @@
 using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -92,6 +94,28 @@ namespace Timeslip.Tests
             SelectMarker(7);
             game.NewTitle(Level.UpdateAction.Exit);
             Assert.Equal(7, GameFixture.SelectedMarker);
+        }
+
+        [Fact]
+        public void AFadedMapLineLeavesLaterColourShapesOpaque()
+        {
+            Color pixel = Color.White;
+            game.Run(() =>
+            {
+                GraphicsDevice device = Global.graphics.GraphicsDevice;
+                using (RenderTarget2D target = new RenderTarget2D(device, Global.screenWidth, Global.screenHeight))
+                {
+                    device.SetRenderTarget(target);
+                    device.Clear(Color.White);
+                    Geometry.DrawTexRect(new VertexPositionTexture[4], ContentStore.mapline.Tex, 0);
+                    Geometry.DrawColorRect(Vector2.Zero, new Vector2(10, 10), Color.Black);
+                    device.SetRenderTarget(null);
+                    Color[] data = new Color[1];
+                    target.GetData(0, new Rectangle(5, 5, 1, 1), data, 0, 1);
+                    pixel = data[0];
+                }
+            });
+            Assert.Equal(Color.Black, pixel);
         }
     }
 }
