@@ -17,18 +17,18 @@ namespace Timeslip
         public BouncyBall(Vector pos)
         {
             this.pos = pos;
-            startpos = new Vector(-100 << 16, -100 << 16);
+            startpos = new Vector(-100 << Global.pixel, -100 << Global.pixel);
             this.tex = ContentStore.gfx.elec[0];
-            this.size = new Vector(tex.Value.Width << 16, tex.Value.Height << 16);
+            this.size = new Vector(tex.Value.Width << Global.pixel, tex.Value.Height << Global.pixel);
 
             Random rnd = new Random(Global.gametime);
 
             switch (rnd.Next(4))
             {
-                case 0: this.vector = new Vector(4 << 16, -4 << 16); break;
-                case 1: this.vector = new Vector(4 << 16, 4 << 16); break;
-                case 2: this.vector = new Vector(-4 << 16, 4 << 16); break;
-                case 3: this.vector = new Vector(-4 << 16, -4 << 16); break;
+                case 0: this.vector = new Vector(4 << Global.pixel, -4 << Global.pixel); break;
+                case 1: this.vector = new Vector(4 << Global.pixel, 4 << Global.pixel); break;
+                case 2: this.vector = new Vector(-4 << Global.pixel, 4 << Global.pixel); break;
+                case 3: this.vector = new Vector(-4 << Global.pixel, -4 << Global.pixel); break;
             }
         }
         public override void Update(Timeslip.LevelInfo info)

@@ -27,7 +27,7 @@ namespace Timeslip
             this.id = id;
             this.plasma = plasma;
             this.tex = ContentStore.gfx.cradle[0];
-            this.size = new Vector(tex.Value.Width << 16, tex.Value.Height << 16);
+            this.size = new Vector(tex.Value.Width << Global.pixel, tex.Value.Height << Global.pixel);
             TimeSlip();
         }
         public override void Update(Timeslip.LevelInfo info)
@@ -38,7 +38,7 @@ namespace Timeslip
             if ((rotate += 8) == 4096) rotate = 0;
             int x = 1290 + (int)(480 * Global.DJsin(rotate));
             int y = 1800 + (int)(480 * Global.DJcos(rotate));
-            this.pos = new Vector(x << 16, y << 16);
+            this.pos = new Vector(x << Global.pixel, y << Global.pixel);
 
             Random rnd = new Random(Global.gametime * (id + 3));
             if (rnd.Next(32768) < 48)

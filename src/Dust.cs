@@ -43,8 +43,8 @@ namespace Timeslip
 		public Dust()
 		{
 			tex = ContentStore.gfx.dust[0];
-			// Positions and sizes are 16.16 fixed point, hence the shift left by 16.
-			size = new Vector(tex.Value.Width << 16, tex.Value.Height << 16);
+			// Positions and sizes are 16.16 fixed point, hence the shift left by Global.pixel.
+			size = new Vector(tex.Value.Width << Global.pixel, tex.Value.Height << Global.pixel);
 			flags |= Flags.Disabled;
 		}
 
@@ -56,8 +56,8 @@ namespace Timeslip
 			tex = ContentStore.gfx.dust[0];
 
 			// centre on the position
-			this.pos.x -= (tex.Value.Width/2) << 16;
-			this.pos.y -= (tex.Value.Height/2) << 16;
+			this.pos.x -= (tex.Value.Width/2) << Global.pixel;
+			this.pos.y -= (tex.Value.Height/2) << Global.pixel;
 
 			// parameters
 			vector.x = ((Global.rnd.Next(32768) - 16384) << 3);

@@ -166,7 +166,7 @@ namespace Timeslip
             this.pos = pos;
             this.startpos = pos;
             this.tex = ContentStore.gfx.plasma[0];
-            this.size = new Vector(tex.Value.Width << 16, tex.Value.Height << 16);
+            this.size = new Vector(tex.Value.Width << Global.pixel, tex.Value.Height << Global.pixel);
             this.batch = new SpriteBatch(Global.graphics.GraphicsDevice);
             TimeSlip();
         }
@@ -206,8 +206,8 @@ namespace Timeslip
         private Vector GetRndPos()
         {
             Vector v = Centre;
-            v.x += (Global.rnd.Next(64) - 32) << 16;
-            v.y += (Global.rnd.Next(160) - 80) << 16;
+            v.x += (Global.rnd.Next(64) - 32) << Global.pixel;
+            v.y += (Global.rnd.Next(160) - 80) << Global.pixel;
             return v;
         }
         public void DrawHUD()

@@ -38,10 +38,10 @@ namespace Timeslip
         {
             // Start tiles are 1-based by level. Tile coordinates are multiplied by 40 pixels, then
             // shifted into 16.16 fixed point.
-            this.pos = new Vector(Player.startpos[level - 1, 0] * 40 << 16, Player.startpos[level - 1, 1] * 40 << 16);
+            this.pos = new Vector(Player.startpos[level - 1, 0] * 40 << Global.pixel, Player.startpos[level - 1, 1] * 40 << Global.pixel);
             this.vector = new Vector();
             this.tex = ContentStore.gfx.snail[0];
-            this.size = new Vector(this.tex.Value.Width << 16, this.tex.Value.Height << 16);
+            this.size = new Vector(this.tex.Value.Width << Global.pixel, this.tex.Value.Height << Global.pixel);
             this.effects = SpriteEffects.None;
 
             this.echoes = new List<Echoes>();
@@ -417,7 +417,7 @@ namespace Timeslip
                 // shrinks with distance: at 1024 pixels the scale is 0.5.
                 if (dist < 0x6000000)
                 {
-                    float scale = ((2048) - (dist >> 16)) / (float)2048;
+                    float scale = (2048 - (dist >> Global.pixel)) / 2048f;
                     Vector2 point = p + (epos - this.Centre).Convert * 0.1f;
                     Color color = new Color(1.0f, 1.0f, 1.0f, 0.5f);
                     Geometry.DrawColorLine(p, point, new Color(0.0f, 0.0f, 0.0f, 0.5f), new Color(1.0f, 1.0f, 1.0f, 0.5f));

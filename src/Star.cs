@@ -37,7 +37,7 @@ namespace Timeslip
         public Star() : base()
         {
             this.tex = ContentStore.gfx.star[0];
-            this.size = new Vector(tex.Value.Width << 16, tex.Value.Height << 16);
+            this.size = new Vector(tex.Value.Width << Global.pixel, tex.Value.Height << Global.pixel);
             flags |= Flags.Disabled;
         }
         public void Start(Vector pos)
@@ -46,8 +46,8 @@ namespace Timeslip
             flags &= ~Flags.Disabled;
 
             tex = ContentStore.gfx.star[0];
-            this.pos.x -= (tex.Value.Width / 2) << 16;
-            this.pos.y -= (tex.Value.Height / 2) << 16;
+            this.pos.x -= (tex.Value.Width / 2) << Global.pixel;
+            this.pos.y -= (tex.Value.Height / 2) << Global.pixel;
             this.vector.x = (Global.rnd.Next(32768) - 16384) << 3;
             this.vector.y = -(32768 + Global.rnd.Next(32768)) << 3;
             this.angle = Global.RndFloat() * 6.2831855f;

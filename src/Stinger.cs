@@ -25,7 +25,7 @@ namespace Timeslip
             this.pos = pos;
             this.startpos = pos;
             this.tex = ContentStore.gfx.stinger[0];
-            this.size = new Vector(tex.Value.Width << 16, tex.Value.Height << 16);
+            this.size = new Vector(tex.Value.Width << Global.pixel, tex.Value.Height << Global.pixel);
             this.maxdist = maxdist;
             this.rotatespeed = rotatespeed;
             this.facingright = facingright;    
@@ -37,7 +37,7 @@ namespace Timeslip
             if (this.dead) return;
 
             this.pos = startpos;
-            this.pos.y += ((int) (maxdist * Global.DJsin(rotate))) << 16;
+            this.pos.y += ((int) (maxdist * Global.DJsin(rotate))) << Global.pixel;
             
             if ((rotate += rotatespeed) >= 4096) rotate -= 4096;
 
