@@ -31,7 +31,7 @@ namespace Timeslip
                 case 3: this.vector = new Vector(-4 << Global.pixel, -4 << Global.pixel); break;
             }
         }
-        public override void Update(Timeslip.LevelInfo info)
+        public override void Update(LevelInfo info)
         {
             // test - dead?
             if (this.dead) return;

@@ -32,7 +32,7 @@ namespace Timeslip
             batch.End();
             // One full turn of the hand per loop: the angle is 2π times gametime over
             // MAX_GAMETIME.
-            DrawHand(scrpos, (float)(6.28318530 * Global.gametime / (double)(Global.MAX_GAMETIME)));
+            DrawHand(scrpos, MathHelper.TwoPi * Global.gametime / Global.MAX_GAMETIME);
         }
 
         public static void DrawFace(SpriteBatch batch, Vector2 scrpos, Color color)
@@ -47,8 +47,8 @@ namespace Timeslip
         /// </summary>
         public static void DrawHand(Vector2 scrpos, float angle)
         {
-            Vector2 p0 = scrpos - Global.AngleDistToVector(angle + (float)Math.PI / 2, 0.5f);
-            Vector2 p1 = scrpos + Global.AngleDistToVector(angle + (float)Math.PI / 2, 0.5f);
+            Vector2 p0 = scrpos - Global.AngleDistToVector(angle + MathHelper.PiOver2, 0.5f);
+            Vector2 p1 = scrpos + Global.AngleDistToVector(angle + MathHelper.PiOver2, 0.5f);
             Vector2 p2 = p0 + Global.AngleDistToVector(angle, HAND_LENGTH);
             Vector2 p3 = p1 + Global.AngleDistToVector(angle, HAND_LENGTH);
             Vector2 p4 = scrpos + Global.AngleDistToVector(angle, HAND_LENGTH);

@@ -30,7 +30,7 @@ namespace Timeslip
             this.size = new Vector(tex.Value.Width << Global.pixel, tex.Value.Height << Global.pixel);
             TimeSlip();
         }
-        public override void Update(Timeslip.LevelInfo info)
+        public override void Update(LevelInfo info)
         {
             // test - dead?
             if (this.dead) return;

@@ -91,15 +91,15 @@ namespace Timeslip
             if (this.tex != null)
             {
                 Vector2 scale = Vector2.One;
-                float fangle = 0;
+                float paradoxangle = 0;
                 bool mirrored = (effects == SpriteEffects.FlipHorizontally);
                 // Win spin for the player only: the horizontal scale follows a sine of an angle
                 // that grows with the square of the elapsed win ticks. A negative sine is turned
                 // into a mirror flag plus a positive scale.
                 if (Global.wonlevel > 0 && this is Player)
                 {
-                    int angle = (Global.MAX_WON_LEVEL - Global.wonlevel) * (Global.MAX_WON_LEVEL - Global.wonlevel) * 3;
-                    scale.X = (float)Global.DJsin(angle);
+                    int spinangle = (Global.MAX_WON_LEVEL - Global.wonlevel) * (Global.MAX_WON_LEVEL - Global.wonlevel) * 3;
+                    scale.X = Global.DJsin(spinangle);
                     mirrored = (scale.X < 0);
                     if (mirrored)
                         scale.X = -scale.X;
@@ -109,10 +109,10 @@ namespace Timeslip
                 if (Global.paradox > 0)
                 {
                     scale = new Vector2(1.0f + (Global.MAX_PARADOX - Global.paradox) / 300.0f);
-                    fangle = 160 * (Global.MAX_PARADOX - Global.paradox) * (Global.MAX_PARADOX - Global.paradox) / (float)0x80000;
+                    paradoxangle = 160 * (Global.MAX_PARADOX - Global.paradox) * (Global.MAX_PARADOX - Global.paradox) / (float)0x80000;
                 }
                 map.DrawOnMap(batch, this.tex.Value, this.Centre,
-                              this.angle + fangle, this.tex.Value.Centre, scale,
+                              this.angle + paradoxangle, this.tex.Value.Centre, scale,
                               mirrored);
             }
         }

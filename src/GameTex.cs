@@ -26,8 +26,8 @@ namespace Timeslip
 				if(srcrect.HasValue)
 				{
 					float x, y;
-					x = (float) srcrect.Value.Left / (float) tex.Width;
-					y = (float) srcrect.Value.Top / (float) tex.Height;
+					x = (float) srcrect.Value.Left / tex.Width;
+					y = (float) srcrect.Value.Top / tex.Height;
 
 					return new Vector2(x, y);
 				}
@@ -42,8 +42,8 @@ namespace Timeslip
 				if(srcrect.HasValue)
 				{
 					float x, y;
-					x = (float) srcrect.Value.Right / (float) tex.Width;
-					y = (float) srcrect.Value.Bottom / (float) tex.Height;
+					x = (float) srcrect.Value.Right / tex.Width;
+					y = (float) srcrect.Value.Bottom / tex.Height;
 
 					return new Vector2(x, y);
 				}

@@ -35,7 +35,7 @@ namespace Timeslip
                 if ((Global.gametime & 16) == 0)
                 {
                     GameTex t = ContentStore.gfx.clock[0];
-                    Vector2 scale = new Vector2((float)size.MainX / (float)t.Width, (float)size.MainY / (float)t.Height);
+                    Vector2 scale = new Vector2((float)size.MainX / t.Width, (float)size.MainY / t.Height);
                     map.DrawOnMap(batch, ContentStore.gfx.clock[0], this.startpos, 0, new Vector2(0, 0), scale, false);
                 }
             }

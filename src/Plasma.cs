@@ -170,7 +170,7 @@ namespace Timeslip
             this.batch = new SpriteBatch(Global.graphics.GraphicsDevice);
             TimeSlip();
         }
-        public override void Update(Timeslip.LevelInfo info)
+        public override void Update(LevelInfo info)
         {            
             if (dead)
             {
@@ -212,11 +212,11 @@ namespace Timeslip
         }
         public void DrawHUD()
         {
-            Microsoft.Xna.Framework.Vector2 top = new Vector2(128, Global.screenHeight / 2);
-            Microsoft.Xna.Framework.Vector2 bottom = new Vector2(128 + 32, Global.screenHeight - 64);
+            Vector2 top = new Vector2(128, Global.screenHeight / 2);
+            Vector2 bottom = new Vector2(128 + 32, Global.screenHeight - 64);
 
-            float hpsize = (bottom.Y - top.Y) * (float)hp / (float)MAX_HP;
-            Microsoft.Xna.Framework.Vector2 hptop = new Vector2(128, bottom.Y - hpsize);
+            float hpsize = (bottom.Y - top.Y) * hp / MAX_HP;
+            Vector2 hptop = new Vector2(128, bottom.Y - hpsize);
 
             Geometry.DrawColorRect(hptop, bottom, Color.Green);                        
             Geometry.DrawColorLine(new Vector2(top.X, top.Y), new Vector2(bottom.X, top.Y),

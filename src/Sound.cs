@@ -84,7 +84,7 @@ namespace Timeslip
 			Vector dist = pos - listener;
 			// Distance is scaled down by 40 before going to the cue's "Distance" variable, which
 			// the sound bank maps to attenuation.
-			sound.SetVariable("Distance", (float) (dist.MainDist() / 40));
+			sound.SetVariable("Distance", dist.MainDist() / 40);
 			
 			sound.Play();
 

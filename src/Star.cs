@@ -50,7 +50,7 @@ namespace Timeslip
             this.pos.y -= (tex.Value.Height / 2) << Global.pixel;
             this.vector.x = (Global.rnd.Next(32768) - 16384) << 3;
             this.vector.y = -(32768 + Global.rnd.Next(32768)) << 3;
-            this.angle = Global.RndFloat() * 6.2831855f;
+            this.angle = Global.RndFloat() * MathHelper.TwoPi;
 
             lifetime = 96;
         }

@@ -32,7 +32,7 @@ namespace Timeslip
             
             TimeSlip();
         }
-        public override void Update(Timeslip.LevelInfo info)
+        public override void Update(LevelInfo info)
         {
             if (this.dead) return;
 

@@ -98,7 +98,7 @@ namespace Timeslip
             if (count > 30 && count < 36) return;
             GameTex tex = ContentStore.gfx.swirl[0];
             float ticker = (192 - count) / 48f;
-            float angle = -(float)MathHelper.ToRadians(count * 16);
+            float angle = -MathHelper.ToRadians(count * 16);
 
             batch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             tex.Draw(batch, Global.CentreScreen(), Color.White, angle, tex.Centre, ticker, SpriteEffects.None, 0);
@@ -635,23 +635,23 @@ namespace Timeslip
 
             private void DrawLine(Vector2 offset, Marker to, float linepos, float alpha)
             {
-                Vector2 rsp = ScrPos(offset);
-                Vector2 esp = to.ScrPos(offset);
-                float angle = Global.VectorToAngle(esp - rsp);
-                float dist = Global.VectorToDist(esp - rsp);
+                Vector2 startpos = ScrPos(offset);
+                Vector2 endpos = to.ScrPos(offset);
+                float angle = Global.VectorToAngle(endpos - startpos);
+                float dist = Global.VectorToDist(endpos - startpos);
 
                 Texture2D tex = ContentStore.mapline.Tex;
-                float alt = angle - MathHelper.PiOver2;
-                float art = angle + MathHelper.PiOver2;
-                float yp = tex.Height / 2;
+                float leftangle = angle - MathHelper.PiOver2;
+                float rightangle = angle + MathHelper.PiOver2;
+                float halfthickness = tex.Height / 2;
 
-                Vector2 a = new Vector2((float)Math.Sin((float)alt) * yp, -(float)Math.Cos((float)alt) * yp);
-                Vector2 d = new Vector2((float)Math.Sin((float)art) * yp, -(float)Math.Cos((float)art) * yp);
+                Vector2 left = new Vector2((float)Math.Sin(leftangle) * halfthickness, -(float)Math.Cos(leftangle) * halfthickness);
+                Vector2 right = new Vector2((float)Math.Sin(rightangle) * halfthickness, -(float)Math.Cos(rightangle) * halfthickness);
 
-                linepts[0].Position = new Vector3(rsp + a, 0);
-                linepts[1].Position = new Vector3(esp + a, 0);
-                linepts[2].Position = new Vector3(rsp + d, 0);
-                linepts[3].Position = new Vector3(esp + d, 0);
+                linepts[0].Position = new Vector3(startpos + left, 0);
+                linepts[1].Position = new Vector3(endpos + left, 0);
+                linepts[2].Position = new Vector3(startpos + right, 0);
+                linepts[3].Position = new Vector3(endpos + right, 0);
 
                 linepts[0].TextureCoordinate = new Vector2(linepos, 0);
                 linepts[1].TextureCoordinate = new Vector2(linepos + dist / tex.Width, 0);

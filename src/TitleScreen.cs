@@ -27,7 +27,7 @@ namespace Timeslip
             this.targetpos = this.pos;
             this.enabled = true;
         }
-        public void MoveTo(Vector2 pos, Nullable<float> movespeed)
+        public void MoveTo(Vector2 pos, float? movespeed)
         {
             if (movespeed.HasValue)
             {
@@ -142,7 +142,7 @@ namespace Timeslip
 
             public BouncyClock()
             {
-                hands = 6.2831855f * Global.RndFloat();
+                hands = MathHelper.TwoPi * Global.RndFloat();
                 handchange = 0.1f + 0.1f * Global.RndFloat();
                 if (Global.rnd.Next(2) == 0) handchange = -handchange;
             }
@@ -180,8 +180,8 @@ namespace Timeslip
             batch = new SpriteBatch(Global.graphics.GraphicsDevice);
             
             // init hands
-            hand0ang = 6.2831855f * Global.RndFloat();
-            hand1ang = 6.2831855f * Global.RndFloat();
+            hand0ang = MathHelper.TwoPi * Global.RndFloat();
+            hand1ang = MathHelper.TwoPi * Global.RndFloat();
             
             // init bouncing objects
             clocks = new BouncyClock[128];
