@@ -14,8 +14,7 @@ namespace Timeslip
 		int frame;
 
 		/// <summary>
-		/// The returned array is presumably added to the level's objects so that they get updated
-		/// and drawn.
+		/// The returned array is added to the level's objects so that they get updated and drawn.
 		/// </summary>
 		static public Dust[] Init()
 		{

@@ -4,8 +4,8 @@ using System.Collections.Generic;
 
 namespace Timeslip {
 	/// <summary>
-	/// Holds one level's map and object lists. The lists are assigned by outside code and must be
-	/// set before Update or Draw.
+	/// Holds one level's map and object lists. The lists are assigned by Level and must be set
+	/// before Update or Draw.
 	/// </summary>
 	class LevelInfo {
 		public Map map;

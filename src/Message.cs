@@ -260,8 +260,8 @@ namespace Timeslip
 						if(messlet[row][letter][1] == 255) continue;
 						if(messlet[row][letter][1] == 0) continue;
 
-						// The angle wraps within 0 to 4095, the range the DJsin and DJcos angle
-						// units are assumed to take.
+						// The angle wraps within 0 to 4095, one turn in the DJsin and DJcos angle
+						// units.
 						if((messlet[row][letter][0] -= 100) < 0)
 							messlet[row][letter][0] += 4096;
 

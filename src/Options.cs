@@ -51,7 +51,7 @@ namespace Timeslip
 			float soundvol = Sound.SoundVolume;
 			float musicvol = Sound.MusicVolume;
 
-			// The extra arguments appear to make this fire while the button is held, so volume
+			// The extra arguments make this fire every frame the button is held, so volume
 			// changes in steps of 0.01 per frame and is clamped to 0 to 1.
 			if(Input.ButtonHit(Input.GameButton.MenuRight, true, false))
 			{
@@ -153,8 +153,7 @@ namespace Timeslip
 		}
 
 		/// <summary>
-		/// Only the graphics choice is described as saved; what SaveGame.Save writes is not shown
-		/// here.
+		/// Saves the progress along with the graphics choice.
 		/// </summary>
 		public void Finalise()
 		{
